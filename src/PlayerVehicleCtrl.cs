@@ -86,14 +86,14 @@ public class PlayerVehicleCtrl : MonoBehaviour
     //Keyboard, touch
     void Update_Input()
     {
-        if (UITouch.down[(int)UITouch.eTouch.Left])
+        if (UITouch.down[(int)UITouchID.Left])
             myVehicle.TurnLeft();
-        else if (UITouch.down[(int)UITouch.eTouch.Right])
+        else if (UITouch.down[(int)UITouchID.Right])
             myVehicle.TurnRight();
 
         // A tap gives a light brake. Holding past 0.15 s after release handling switches to a full
         // brake. Accel resumes only when not in light brake.
-        if( UITouch.down[(int)UITouch.eTouch.Brake] )
+        if( UITouch.down[(int)UITouchID.Brake] )
         {
             brakeDown = true;
             brakeDownTimer = 0.0f;
@@ -111,7 +111,7 @@ public class PlayerVehicleCtrl : MonoBehaviour
             
 
         // The hold state clears when the brake button is no longer pressed.
-        if (brakeDown && UITouch.pressed[(int)UITouch.eTouch.Brake] == false)
+        if (brakeDown && UITouch.pressed[(int)UITouchID.Brake] == false)
         {
             brakeDown = false;
             brakeDownTimer = 0.0f;

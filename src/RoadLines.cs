@@ -3,6 +3,7 @@ internal class RoadLines
 	public enum State
 	{
 		Forward = 0,
+		KeepForward = Forward,
 		Backward,
         Invalid,
 	}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum SkillState
+{
+    Ready,
+    Casting,
+    Recovery,
+    CASTING = Casting
+}

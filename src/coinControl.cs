@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class coinControl : MonoBehaviour
+{
+    public static bool isONMagetPower;
+}
