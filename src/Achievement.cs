@@ -28,15 +28,8 @@ public class Achievement
         new AchievementInfo("Drive 20 km in one run"),
     };
 
-    /// <summary>
-    /// An id outside the table gives the last entry.
-    /// </summary>
     public static AchievementInfo GetAchievementInfo(int id)
     {
-        if (id < 0 || id >= table.Length)
-        {
-            id = table.Length - 1;
-        }
         return table[id];
     }
 }

@@ -33,20 +33,12 @@ public class EffectManager : MonoBehaviour
     {
         GameObject go = Instantiate<GameObject>(tieSeal);
         MotionTrail trail = go.GetComponent<MotionTrail>();
-        if (trail == null)
-        {
-            trail = go.AddComponent<MotionTrail>();
-        }
         trail.Attach(wheel);
         return trail;
     }
 
     void CreateEffect(GameObject prefab, Transform parent, Vector3 pos)
     {
-        if (prefab == null)
-        {
-            return;
-        }
         GameObject go = Instantiate<GameObject>(prefab);
         go.transform.position = pos;
         if (parent != null)

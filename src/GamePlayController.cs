@@ -109,9 +109,9 @@ public class GamePlayController : MonoBehaviour {
 		isGameEnded = false;
 		collectedCoinsCounts = 0;
 		trafficGen = new TrafficGenerator(this);
-		// Audio is unpaused only when the stored "Mute" value is 1. A missing key counts as 0 and
-		// pauses audio.
-		if(PlayerPrefs.GetInt("Mute",0) == 1){
+		// Audio is paused only when the stored "Mute" value is 1, as GameUI reads it. A missing key
+		// counts as 0 and leaves audio on.
+		if(PlayerPrefs.GetInt("Mute",0) != 1){
 			AudioListener.pause = false;
 		}else{
 			AudioListener.pause = true;
@@ -177,6 +177,9 @@ public class GamePlayController : MonoBehaviour {
 
 	void OnGameEnd(object obj, System.EventArgs args) {
 		isGameEnded = true;
+		Ranking.Load();
+		Ranking.NewRecord(score, GetDistance(), VehicleInfo.instance.data.curSelection);
+		Ranking.Save();
 		Invoke("GameEndMenuActive",2f);
 		GameUI.instance.gameMain.SetActive (false);
 		SoundController.instance.BgSoundsObj.SetActive (false);
@@ -612,7 +615,7 @@ public class GamePlayController : MonoBehaviour {
 		double dis = GetDistance();
 		// One point per 10 m, at most one per frame. For example, distance 21 with 10 already
 		// scored gives a point and moves the mark to 20.
-		if (distanceTravelled > m2scroe + distanceTravelledScored) {
+		if (dis > m2scroe + distanceTravelledScored) {
 			score++;
 			distanceTravelledScored += m2scroe;
 		}

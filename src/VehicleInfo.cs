@@ -38,43 +38,51 @@ public class VehicleInfo : MonoBehaviour
 
     public Data data;
 
-    private const string prefsKey = "VehicleInfo";
-
+    /// <summary>
+    /// Reads the saved progress; with nothing saved only car 0 is unlocked and every level is 0.
+    /// </summary>
     void Awake()
     {
         instance = this;
-        Load();
+        string xmlStr = PlayerPrefs.GetString("VehicleInfo", string.Empty);
+        if (xmlStr == string.Empty)
+        {
+            data = new Data();
+            for (int i = 0; i < vehicleModels.Length; i++)
+            {
+                data.unlocked.Add(i == 0);
+                for (int j = 0; j < AttrCount; j++)
+                {
+                    data.levels.Add(0);
+                }
+            }
+        }
+        else
+        {
+            data = (Data)new XmlSerializer(typeof(Data)).Deserialize(new StringReader(xmlStr));
+        }
     }
 
     public bool IsUnlocked(int idx)
     {
-        if (idx == 0)
-        {
-            return true;
-        }
-        return idx > 0 && idx < data.unlocked.Count && data.unlocked[idx];
+        return data.unlocked[idx];
     }
 
     public void Unlock(int idx)
     {
-        if (idx >= 0 && idx < data.unlocked.Count)
-        {
-            data.unlocked[idx] = true;
-        }
+        data.unlocked[idx] = true;
     }
 
     public int GetLevel(int idx, int attr)
     {
-        int i = LevelIndex(idx, attr);
-        return i < 0 ? 0 : data.levels[i];
+        return data.levels[idx * AttrCount + attr];
     }
 
     public void AddLevel(int idx, int attr)
     {
-        int i = LevelIndex(idx, attr);
-        if (i >= 0 && data.levels[i] < MaxLevel)
+        if (data.levels[idx * AttrCount + attr] < MaxLevel)
         {
-            data.levels[i]++;
+            data.levels[idx * AttrCount + attr]++;
         }
     }
 
@@ -85,77 +93,8 @@ public class VehicleInfo : MonoBehaviour
 
     public void Save()
     {
-        var serializer = new XmlSerializer(typeof(Data));
         var writer = new StringWriter();
-        serializer.Serialize(writer, data);
-        PlayerPrefs.SetString(prefsKey, writer.ToString());
-    }
-
-    void Load()
-    {
-        data = null;
-        string xmlStr = PlayerPrefs.GetString(prefsKey, string.Empty);
-        if (xmlStr != string.Empty)
-        {
-            try
-            {
-                var serializer = new XmlSerializer(typeof(Data));
-                data = (Data)serializer.Deserialize(new StringReader(xmlStr));
-            }
-            catch (System.InvalidOperationException)
-            {
-                Debug.Log("VehicleInfo: saved data unreadable, starting fresh");
-                data = null;
-            }
-        }
-        if (data == null)
-        {
-            data = new Data();
-        }
-        Fit();
-    }
-
-    /// <summary>
-    /// Pads the saved lists to the current car list (new entries locked, level 0), keeps car 0
-    /// unlocked and the selection on a real car.
-    /// </summary>
-    void Fit()
-    {
-        int count = vehicleModels != null && vehicleModels.Length > 0 ? vehicleModels.Length : 1;
-        if (data.unlocked == null)
-        {
-            data.unlocked = new List<bool>();
-        }
-        if (data.levels == null)
-        {
-            data.levels = new List<int>();
-        }
-        while (data.unlocked.Count < count)
-        {
-            data.unlocked.Add(false);
-        }
-        while (data.levels.Count < count * AttrCount)
-        {
-            data.levels.Add(0);
-        }
-        data.unlocked[0] = true;
-        for (int i = 0; i < data.levels.Count; i++)
-        {
-            data.levels[i] = Mathf.Clamp(data.levels[i], 0, MaxLevel);
-        }
-        if (data.curSelection < 0 || data.curSelection >= count)
-        {
-            data.curSelection = 0;
-        }
-    }
-
-    int LevelIndex(int idx, int attr)
-    {
-        if (idx < 0 || attr < 0 || attr >= AttrCount)
-        {
-            return -1;
-        }
-        int i = idx * AttrCount + attr;
-        return i < data.levels.Count ? i : -1;
+        new XmlSerializer(typeof(Data)).Serialize(writer, data);
+        PlayerPrefs.SetString("VehicleInfo", writer.ToString());
     }
 }

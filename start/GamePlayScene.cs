@@ -74,10 +74,10 @@ static class GamePlayScene
     {
         var cross = global::Build.Node("Cross", null, typeof(MeshFilter), typeof(MeshRenderer));
         cross.AddComponent<CrossModel>();
-        StopLine(cross, "CrossCheckForward", new Vector3(4.8f, 0.5f, -17f), new Vector3(9.2f, 1f, 0.5f));
-        StopLine(cross, "CrossCheckBackward", new Vector3(-4.8f, 0.5f, 17f), new Vector3(9.2f, 1f, 0.5f));
-        StopLine(cross, "CrossCheckRight", new Vector3(-17f, 0.5f, -4.8f), new Vector3(0.5f, 1f, 9.2f));
-        StopLine(cross, "CrossCheckLeft", new Vector3(17f, 0.5f, 4.8f), new Vector3(0.5f, 1f, 9.2f));
+        StopLine(cross, "CrossCheckForward", new Vector3(4.8f, 0.5f, -18f), new Vector3(9.2f, 1f, 0.5f));
+        StopLine(cross, "CrossCheckBackward", new Vector3(-4.8f, 0.5f, 18f), new Vector3(9.2f, 1f, 0.5f));
+        StopLine(cross, "CrossCheckRight", new Vector3(-18f, 0.5f, -4.8f), new Vector3(0.5f, 1f, 9.2f));
+        StopLine(cross, "CrossCheckLeft", new Vector3(18f, 0.5f, 4.8f), new Vector3(0.5f, 1f, 9.2f));
         return global::Build.Prefab(cross);
     }
 

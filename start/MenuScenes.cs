@@ -18,12 +18,15 @@ static class MenuScenes
         var showPlace = Build.Node("ShowPlace").transform;
         var canvas = Build.Node("Canvas", null, typeof(RectTransform)).transform;
 
+        // On the canvas, not in a panel: PlayerSelection animates it on buys and upgrades too.
+        var coins = Build.Text("Coins", canvas, "0");
+
         // The main panel carries MainMenuUI, so its Update (Escape quits) runs only while it shows.
         var main = Build.Panel("MainMenu", canvas);
         var ui = main.AddComponent<MainMenuUI>();
         ui.mainMenu = main;
         ui.bgm = sound.BgSoundsObj;
-        ui.coinText = Build.Text("Coins", main.transform, "0");
+        ui.coinText = coins;
         Build.Button("Play", main.transform, ui.OnClickPlay);
         Build.Button("Ranking", main.transform, ui.OnClickRanking);
         Build.Button("Option", main.transform, ui.OnClickOption);
@@ -32,7 +35,9 @@ static class MenuScenes
         Build.Button("Quit", main.transform, ui.OnClickQuit);
 
         // Active at load: MainMenuUI.Start loads the models into it, then hides it.
-        var selection = Build.Panel("PlayerSelection", canvas);
+        // Inactive in the scene: active, its OnEnable would show car 0 before the models load and
+        // make it the selection, losing the saved choice.
+        var selection = Build.Panel("PlayerSelection", canvas, false);
         var ps = selection.AddComponent<PlayerSelection>();
         ui.playerSelection = selection;
         var p = selection.transform;

@@ -349,6 +349,7 @@ namespace UnityEngine
             try
             {
                 copy = CloneTree(src, null, map);
+                copy.name = src.name + "(Clone)";
             }
             finally
             {

@@ -1,0 +1,168 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The jobs of a run, played from typed commands.</summary>
+public class RunTests : RunTest
+{
+    [Fact]
+    public void DrivingRaisesDistanceAndScoreAndDrainsFuel()
+    {
+        StartRun();
+        NoTraffic();
+        Run("wait 8");
+        Assert.Equal("GamePlay", Engine.SceneName);
+        Assert.Equal("120 km/h", Shown("Speed"));
+        Assert.Equal("0.2 km", Shown("Distance"));
+        Assert.True(Gpc.score >= 15 && Gpc.score == (ulong)Gpc.distanceTravelledScored / 10, "score " + Gpc.score);
+        Assert.InRange(Gpc.playerCtrl.curGasoline, 45 - 8.1f, 45 - 7.9f);
+        Assert.Equal("0.82", Shown("Fuel").Substring(5));
+    }
+
+    [Fact]
+    public void RightAndLeftChangeOneLane()
+    {
+        StartRun();
+        NoTraffic();
+        Run("wait 3", "click Right", "wait 1");
+        Assert.Equal(4, Player.roadLine);
+        Assert.Equal(RoadLines.xPosition[4], Player.transform.position.x, 2);
+        Run("click Left", "wait 1", "click Left", "wait 1");
+        Assert.Equal(2, Player.roadLine);
+    }
+
+    [Fact]
+    public void TapBrakesLightlyAndHoldBrakesFully()
+    {
+        StartRun();
+        NoTraffic();
+        Run("wait 8", "click Brake");
+        Assert.Equal(Vehicle.AccelMode.BrakeLight, Player.accelMode);
+        Run("wait 0.5");
+        Assert.InRange(Player.curSpeedInKm, 110, 119);
+        Run("down Brake", "wait 1");
+        Assert.Equal(Vehicle.AccelMode.Brake, Player.accelMode);
+        Assert.True(Player.curSpeedInKm < 10, "speed " + Player.curSpeedInKm);
+        Run("up Brake", "wait 0.5");
+        Assert.Equal(Vehicle.AccelMode.Accel, Player.accelMode);
+    }
+
+    [Fact]
+    public void CheckpointRefillsFuelAddsToScoreAndShowsItsMessage()
+    {
+        StartRun();
+        NoTraffic();
+        float fuel = 0;
+        while (Gpc.nextCheckPoint < 2000f)
+        {
+            fuel = Gpc.playerCtrl.curGasoline;
+            Engine.Step();
+        }
+        Assert.Equal(Player.maxGasoline, Gpc.playerCtrl.curGasoline, 1);
+        Assert.Equal((ulong)Gpc.distanceTravelledScored / 10 + (ulong)(int)fuel, Gpc.score);
+        Run("wait 0.5");
+        Assert.Contains("CheckPointMsg(Clone): CheckPoint!", Program.Show());
+    }
+
+    [Fact]
+    public void RoadIsRecycledAheadAndTheWorldMovesBackAt20000()
+    {
+        StartRun();
+        NoTraffic();
+        var first = Gpc.lastSeg.road;
+        MovePlayer(1036);
+        Assert.Same(first, Gpc.nextSeg.road);
+        Assert.Equal(2070.2f, first.transform.position.z, 1);
+        Assert.True(first.gameObject.activeSelf);
+
+        for (float z = 2071; z < 20000; z += 1035.1f)
+            MovePlayer(z);
+        float roadAhead = Gpc.nextSeg.road.transform.position.z;
+        MovePlayer(20001);
+        Assert.Equal(1, Gpc.distanceTravelledCut);
+        Assert.InRange(Player.transform.position.z, 1, 3);
+        Assert.Equal(roadAhead - 20000f, Gpc.nextSeg.road.transform.position.z, 1);
+        Assert.InRange(Gpc.GetDistance(), 20001, 20003);
+    }
+
+    static void MovePlayer(float z)
+    {
+        Player.transform.position = new Vector3(Player.transform.position.x, 0, z);
+        Engine.Step();
+    }
+
+    [Fact]
+    public void TrafficFillsAllLanesWithOncomingCarsOnTheLeft()
+    {
+        StartRun();
+        Run("wait 2");
+        var vehicles = GameObject.Find("Vehicles").transform;
+        var cars = Enumerable.Range(0, vehicles.childCount).Select(i => vehicles.GetChild(i))
+            .Where(t => t.GetComponent<TrafficVehicleCtrl>() != null).Select(t => t.GetComponent<Vehicle>()).ToList();
+        Assert.True(cars.Count >= 5, "cars " + cars.Count);
+        foreach (var car in cars.Where(v => Mathf.Abs(v.driveDir.z) > 0.1f))
+            Assert.Equal(car.roadLine < 3 ? -1f : 1f, car.driveDir.z);
+        Assert.Contains(" oncoming at +", Program.Show());
+    }
+
+    [Fact]
+    public void RedLightStopsATrafficCarAtItsLine()
+    {
+        StartRun();
+        NoTraffic();
+        var cross = Gpc.curSeg.cross;
+        MovePlayer(950);
+        Run("down Brake");
+        // The road's light is red from 10 s to 16 s of each 16 s cycle.
+        while (Time.time % 16f < 8f || Time.time % 16f > 8.1f)
+            Engine.Step();
+        var car = PlaceCar(4, 0, 12);
+        car.transform.position = new Vector3(car.transform.position.x, 0, cross.transform.position.z - 75);
+        Run("wait 6");
+        Assert.False(cross.IsGreenLight(Vector3.forward));
+        Assert.True(car.curSpeed < 0.1f, "speed " + car.curSpeed);
+        float front = car.GetComponent<BoxCollider>().bounds.max.z;
+        Assert.InRange(front, cross.transform.position.z - 19f, cross.transform.position.z - 18f);
+        Run("wait 6");
+        Assert.True(car.curSpeed > 1f);
+    }
+
+    [Fact]
+    public void TrafficFollowsASlowerCarAndIsRecycledBehindThePlayer()
+    {
+        StartRun();
+        NoTraffic();
+        var slow = PlaceCar(5, 40, 5, true);
+        var follower = PlaceCar(5, 25, 14);
+        Run("wait 3");
+        Assert.False(follower.collided);
+        Assert.InRange(follower.curSpeed, 0, slow.curSpeed + 1f);
+        Run("wait 6");
+        Assert.Equal("Bin", follower.transform.parent.name);
+        Assert.False(follower.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void CloseOvertakeGivesPerfectAndWiderGivesGood()
+    {
+        StartRun();
+        NoTraffic();
+        Run("wait 3");
+        float front = Player.GetComponent<BoxCollider>().bounds.max.z - Player.transform.position.z;
+        PlaceCar(3, front + 2f + 2.1f, Player.curSpeed);
+        Run("click Right", "wait 1");
+        Assert.Equal(10, Bonus());
+        Assert.Contains("PerfectMsg(Clone): Perfect +10", Program.Show());
+        PlaceCar(4, front + 3.2f + 2.1f, Player.curSpeed);
+        Run("click Right", "wait 1");
+        Assert.Equal(15, Bonus());
+        Assert.Contains("GoodMsg(Clone): Good +5", Program.Show());
+        Assert.False(Player.collided);
+    }
+
+    /// <summary>The score less the distance points, before the first checkpoint.</summary>
+    static long Bonus()
+    {
+        return (long)Gpc.score - Gpc.distanceTravelledScored / 10;
+    }
+}
