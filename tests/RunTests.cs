@@ -165,4 +165,107 @@ public class RunTests : RunTest
     {
         return (long)Gpc.score - Gpc.distanceTravelledScored / 10;
     }
+
+    [Fact]
+    public void CarsCrossAtTheCrossAhead()
+    {
+        StartRun();
+        NoTraffic();
+        Run("down Brake");
+        MovePlayer(900);
+        Run("wait 1");
+        Assert.Contains(" crossing", Program.Show());
+    }
+
+    [Fact]
+    public void TurboShowsSprintAtTopSpeedThenTimeLeftThenCooldown()
+    {
+        StartRun();
+        NoTraffic();
+        Run("wait 2");
+        Assert.Equal("Not Ready", Shown("Turbo"));
+        Run("wait 8");
+        Assert.Equal("Sprint", Shown("Turbo"));
+        Run("click TurboButton", "wait 2");
+        Assert.Equal(Vehicle.AccelMode.Turbo, Player.accelMode);
+        Assert.Equal("1.0", Shown("Turbo"));
+        Assert.Equal("140 km/h", Shown("Speed"));
+        Run("wait 2");
+        Assert.Equal("33%", Shown("Turbo"));
+    }
+
+    [Fact]
+    public void CrashIntoACarStoppedAheadEndsTheRunAndTheEndMenuShows2sLater()
+    {
+        StartRun();
+        NoTraffic();
+        Run("wait 3");
+        var car = PlaceCar(3, 30, 0);
+        Run("wait 1.5");
+        Assert.True(Player.collided && car.collided);
+        Assert.True(Gpc.isGameEnded);
+        Assert.Null(Shown("Score"));
+        Assert.DoesNotContain("[Again]", Program.Show());
+        Run("wait 2");
+        Assert.Contains("[Again]", Program.Show());
+    }
+
+    [Fact]
+    public void AnEmptyTankEndsTheRun()
+    {
+        StartRun();
+        NoTraffic();
+        Run("down Brake");
+        Gpc.playerCtrl.curGasoline = 0.5f;
+        Run("wait 1");
+        Assert.True(Gpc.isGameEnded);
+        Run("wait 2");
+        Assert.Contains("[Again]", Program.Show());
+    }
+
+    [Fact]
+    public void PauseFreezesResumeGoesOnAndQuitLeavesForTheMenu()
+    {
+        StartRun();
+        NoTraffic();
+        Run("wait 2", "click Pause");
+        float z = Player.transform.position.z;
+        Run("wait 2");
+        Assert.Equal(z, Player.transform.position.z);
+        Assert.Contains("[Resume]", Program.Show());
+        Run("click Resume", "wait 1");
+        Assert.True(Player.transform.position.z > z + 10);
+        Run("key Escape");
+        Assert.Equal(0f, Time.timeScale);
+        Run("click Quit");
+        Assert.Equal("MainMenuNew", Engine.SceneName);
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
+    public void AgainStartsANewRun()
+    {
+        StartRun();
+        NoTraffic();
+        Run("wait 3");
+        PlaceCar(3, 20, 0);
+        Run("wait 4", "click Again");
+        Assert.Equal("GamePlay", Engine.SceneName);
+        Assert.False(Gpc.isGameEnded);
+        Assert.Equal("0", Shown("Score"));
+    }
+
+    [Fact]
+    public void TutorialFreezesTheFirstRunUntilClickedAndTickedSkipsItNextTime()
+    {
+        Run("click Play", "click Start", "wait 1");
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal("on", Shown("TutorialOff"));
+        Run("click Tutorial", "wait 1");
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Null(Shown("TutorialHint"));
+        Run("click Pause", "click Quit", "click Play", "click Start");
+        Assert.Null(Shown("TutorialHint"));
+        Assert.Equal(1f, Time.timeScale);
+    }
 }
