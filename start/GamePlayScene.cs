@@ -163,17 +163,10 @@ static class GamePlayScene
         Touch("Brake", UITouchID.Brake, hud);
 
         var skill = global::Build.Node("SkillButton", hud.transform, typeof(RectTransform)).AddComponent<SkillButton>();
-        skill.processImage = global::Build.Image("SkillCharge", skill.transform, 0f);
-        skill.ready = global::Build.Node("SkillReady", skill.transform, typeof(RectTransform));
-        skill.active = global::Build.Node("SkillActive", skill.transform, typeof(RectTransform));
-        skill.processText = global::Build.Text("Skill", skill.transform);
+        ButtonParts("Skill", skill.transform, out skill.processImage, out skill.ready, out skill.active, out skill.processText);
         ui.skillButton = skill;
-
         var turbo = global::Build.Node("TurboButton", hud.transform, typeof(RectTransform)).AddComponent<TurboButton>();
-        turbo.processImage = global::Build.Image("TurboCharge", turbo.transform, 0f);
-        turbo.ready = global::Build.Node("TurboReady", turbo.transform, typeof(RectTransform));
-        turbo.active = global::Build.Node("TurboActive", turbo.transform, typeof(RectTransform));
-        turbo.processText = global::Build.Text("Turbo", turbo.transform);
+        ButtonParts("Turbo", turbo.transform, out turbo.processImage, out turbo.ready, out turbo.active, out turbo.processText);
         ui.turboButton = turbo;
 
         ui.pauseMenu = global::Build.Panel("PauseMenu", canvas.transform, false);
@@ -186,6 +179,15 @@ static class GamePlayScene
         global::Build.Button("Again", ui.endMenu.transform, ui.OnClickAgain);
         global::Build.Button("Quit", ui.endMenu.transform, ui.OnClickQuit);
         return ui;
+    }
+
+    /// <summary>The charge image, the ready and active marks and the text of the skill or turbo button.</summary>
+    static void ButtonParts(string prefix, Transform button, out Image image, out GameObject ready, out GameObject active, out Text text)
+    {
+        image = global::Build.Image(prefix + "Charge", button, 0f);
+        ready = global::Build.Node(prefix + "Ready", button, typeof(RectTransform));
+        active = global::Build.Node(prefix + "Active", button, typeof(RectTransform));
+        text = global::Build.Text(prefix, button);
     }
 
     static RectTransform Point(string name, GameObject parent, Vector3 position)

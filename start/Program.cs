@@ -146,9 +146,11 @@ public static class Program
         if (vehicles != null && gpc != null && gpc.playerVehicle != null)
         {
             float playerZ = gpc.playerVehicle.transform.position.z;
-            for (int i = 0; i < vehicles.transform.childCount; i++)
+            var cars = Enumerable.Range(0, vehicles.transform.childCount)
+                .Select(i => vehicles.transform.GetChild(i).GetComponent<Vehicle>())
+                .OrderBy(v => v == gpc.playerVehicle ? float.MinValue : v == null ? 0f : v.transform.position.z);
+            foreach (var v in cars)
             {
-                var v = vehicles.transform.GetChild(i).GetComponent<Vehicle>();
                 if (v == null || !v.gameObject.activeInHierarchy || (v.visible != null && !v.visible.GetComponent<Renderer>().isVisible))
                     continue;
                 var p = v.transform.position;

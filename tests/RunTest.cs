@@ -14,9 +14,10 @@ public abstract class RunTest : GameTest
     {
         PlayerPrefs.SetInt("Tutorial", 0);
         VehicleInfo.instance.Unlock(car);
-        VehicleInfo.instance.data.curSelection = car;
-        VehicleInfo.instance.Save();
-        Run("click Play", "click Start");
+        Run("click Play");
+        for (int i = 0; i < car; i++)
+            Run("click Next");
+        Run("click Start");
     }
 
     /// <summary>Sends the traffic generator past the end of the world and parks every car.</summary>

@@ -462,6 +462,17 @@ namespace UnityEngine
             return value;
         }
 
+        /// <summary>A component's own copy of a shared asset, made once, as Unity's mesh and material.</summary>
+        internal static T OwnCopy<T>(ref T shared, ref bool instanced, Func<T, T> copy)
+        {
+            if (!instanced)
+            {
+                shared = copy(shared);
+                instanced = true;
+            }
+            return shared;
+        }
+
         // ---- input for the start ----
 
         /// <summary>Sends pointer down to every handler on the object, as a press on it would.</summary>

@@ -211,15 +211,7 @@ namespace UnityEngine
         /// <summary>The object's own copy of the mesh, made on first use.</summary>
         public Mesh mesh
         {
-            get
-            {
-                if (!instanced)
-                {
-                    sharedMesh = new Mesh(sharedMesh);
-                    instanced = true;
-                }
-                return sharedMesh;
-            }
+            get { return Engine.OwnCopy(ref sharedMesh, ref instanced, m => new Mesh(m)); }
             set
             {
                 sharedMesh = value;
@@ -239,15 +231,7 @@ namespace UnityEngine
         /// <summary>The renderer's own copy of the material, made on first use.</summary>
         public Material material
         {
-            get
-            {
-                if (!instanced)
-                {
-                    sharedMaterial = new Material(sharedMaterial);
-                    instanced = true;
-                }
-                return sharedMaterial;
-            }
+            get { return Engine.OwnCopy(ref sharedMaterial, ref instanced, m => new Material(m)); }
             set
             {
                 sharedMaterial = value;
