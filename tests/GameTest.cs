@@ -23,8 +23,14 @@ public abstract class GameTest : IDisposable
         Time.timeScale = 1f;
         Physics.gravity = new Vector3(0f, -9.81f, 0f);
         UnityEngine.Random.InitState(7);
-        typeof(Ranking).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        ForgetRanking();
         Program.Boot();
+    }
+
+    /// <summary>Drops Ranking's in-memory table, so the next Load reads PlayerPrefs (as a new run does).</summary>
+    protected static void ForgetRanking()
+    {
+        typeof(Ranking).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     /// <summary>Runs the typed commands and returns what they print.</summary>

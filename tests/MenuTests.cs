@@ -95,7 +95,7 @@ public class MenuTests : GameTest
         Ranking.NewRecord(1500, 2345.6, 0);
         Ranking.NewRecord(900, 1000, 1);
         Ranking.Save();
-        RulesTests.ForgetRanking();
+        ForgetRanking();
         Run("click Ranking");
         Assert.Equal("Ranking", Engine.SceneName);
         Assert.Equal("1500", Shown("Score1"));

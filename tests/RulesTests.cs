@@ -1,16 +1,9 @@
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 /// <summary>Issue 3: the game's rules outside a run: saved car progress, the crossing lights, the ranking table.</summary>
 public class RulesTests : GameTest
 {
-    /// <summary>Drops Ranking's in-memory table, so the next Load reads PlayerPrefs (as a new run does).</summary>
-    internal static void ForgetRanking()
-    {
-        typeof(Ranking).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-    }
-
     [Fact]
     public void VehicleProgressIsSavedAndReadBackInTheNextScene()
     {
