@@ -94,7 +94,6 @@ namespace UnityEngine
         public Rigidbody rigidbody;
         public ContactPoint[] contacts;
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
     }
 
     public struct RaycastHit
@@ -102,7 +101,6 @@ namespace UnityEngine
         public Collider collider;
         public float distance;
         public Vector3 point;
-        public Transform transform { get { return collider.transform; } }
     }
 
     public static class Physics

@@ -16,7 +16,7 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
     }
 
-    public enum KeyCode { None, Escape, Home, Delete, M, B, N }
+    public enum KeyCode { Escape, Home, Delete, M, B, N }
 
     public static class Input
     {
@@ -99,15 +99,11 @@ namespace UnityEngine
             Write();
         }
 
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
         public static void DeleteAll()
         {
             Values.Clear();
             Write();
         }
-
-        public static void Save() { Write(); }
     }
 
     public static class Debug
@@ -131,14 +127,9 @@ namespace UnityEngine
         public static bool pause { get; set; }
     }
 
-    public class AudioClip : Object { }
-
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
         public float pitch = 1f;
-        public float volume = 1f;
-        public bool loop;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
@@ -259,8 +250,8 @@ namespace UnityEngine
 
     public class TrailRenderer : Renderer
     {
-        public int clearCount;
-        public void Clear() { clearCount++; }
+        /// <summary>Drops the trail drawn so far: nothing is drawn here.</summary>
+        public void Clear() { }
     }
 
     public class TextMesh : Component

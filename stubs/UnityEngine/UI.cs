@@ -76,7 +76,6 @@ namespace UnityEngine.UI
 
     public struct ColorBlock
     {
-        public Color normalColor;
         public Color disabledColor;
     }
 
