@@ -12,7 +12,7 @@ public class CrossModel : MonoBehaviour
     public bool IsGreenLight(Vector3 driveDir)
     {
         float cycle = roadGreenTime + sideGreenTime;
-        bool roadGreen = cycle <= 0f || Time.time % cycle < roadGreenTime;
+        bool roadGreen = Time.time % cycle < roadGreenTime;
         if (Mathf.Abs(driveDir.z) > 0.1f)
         {
             return roadGreen;

@@ -51,11 +51,6 @@ public class MsgManager
         for (int i = msgs.Count - 1; i >= 0; i--)
         {
             Msg msg = msgs[i];
-            if (msg.go == null)
-            {
-                msgs.RemoveAt(i);
-                continue;
-            }
 
             msg.timer += Time.deltaTime;
             float t = msg.timer;

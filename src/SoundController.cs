@@ -2,7 +2,6 @@ using UnityEngine;
 
 /// <summary>
 /// One AudioSource per game sound; scripts play and stop them through the static instance.
-/// A source left empty in the scene is skipped.
 /// </summary>
 public class SoundController : MonoBehaviour
 {
@@ -117,10 +116,6 @@ public class SoundController : MonoBehaviour
     /// </summary>
     public void PlayEngine(float rate)
     {
-        if (engine == null)
-        {
-            return;
-        }
         engine.pitch = Mathf.Lerp(engineMinPitch, engineMaxPitch, Mathf.Clamp01(rate));
         if (!engine.isPlaying)
         {
@@ -135,7 +130,7 @@ public class SoundController : MonoBehaviour
 
     public void PlayLowGas()
     {
-        if (lowGas != null && !lowGas.isPlaying)
+        if (!lowGas.isPlaying)
         {
             lowGas.Play();
         }
@@ -166,15 +161,12 @@ public class SoundController : MonoBehaviour
 
     void Play(AudioSource source)
     {
-        if (source != null)
-        {
-            source.Play();
-        }
+        source.Play();
     }
 
     void StopSource(AudioSource source)
     {
-        if (source != null && source.isPlaying)
+        if (source.isPlaying)
         {
             source.Stop();
         }

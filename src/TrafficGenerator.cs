@@ -26,10 +26,8 @@ public class TrafficGenerator
 
     public float curGenPos;
 
-    // The last value of curGenPos seen here, to notice the world shift (distance cut).
-    private float seenGenPos;
-    // The z of the last cross that got crossing cars.
-    private float lastCrossZ;
+    // The last cross that got crossing cars; crosses are reused ahead, so the next one is always another.
+    private CrossModel lastCross;
 
     public TrafficGenerator(GamePlayController controller)
     {
@@ -39,25 +37,11 @@ public class TrafficGenerator
     public void OnStart()
     {
         curGenPos = controller.playerVehicle.transform.position.z + startAhead;
-        seenGenPos = curGenPos;
-        lastCrossZ = float.MinValue;
         OnUpdate();
     }
 
     public void OnUpdate()
     {
-        if (controller.playerVehicle == null)
-        {
-            return;
-        }
-
-        // GamePlayController moves curGenPos back when it shifts the world; the remembered cross
-        // moves with it.
-        if (curGenPos != seenGenPos)
-        {
-            lastCrossZ += curGenPos - seenGenPos;
-        }
-
         float playerZ = controller.playerVehicle.transform.position.z;
         if (curGenPos < playerZ + startAhead)
         {
@@ -68,7 +52,6 @@ public class TrafficGenerator
             curGenPos += Random.Range(minGap, maxGap);
             GenLaneVehicle(Random.Range(0, RoadLines.Count), curGenPos);
         }
-        seenGenPos = curGenPos;
 
         GenCrossTraffic(controller.curSeg.cross, playerZ);
         GenCrossTraffic(controller.nextSeg.cross, playerZ);
@@ -83,26 +66,22 @@ public class TrafficGenerator
         }
         bool isHeavy = Random.Range(0, heavyOdds) == 0;
         Vehicle vehicle = controller.GenTrafficVehicle(isHeavy);
-        if (vehicle == null)
-        {
-            return;
-        }
         TrafficVehicleCtrl ctrl = vehicle.gameObject.AddComponent<TrafficVehicleCtrl>();
         ctrl.Init(isHeavy, lane, z, Random.Range(minSpeed, maxSpeed));
     }
 
     void GenCrossTraffic(CrossModel cross, float playerZ)
     {
-        if (cross == null || !cross.gameObject.activeSelf)
+        if (cross == null || cross == lastCross)
         {
             return;
         }
         float crossZ = cross.transform.position.z;
-        if (crossZ < playerZ || crossZ > playerZ + crossAhead || crossZ <= lastCrossZ + 1f)
+        if (crossZ < playerZ || crossZ > playerZ + crossAhead)
         {
             return;
         }
-        lastCrossZ = crossZ;
+        lastCross = cross;
 
         int count = Random.Range(1, 3);
         int firstLane = -1;
@@ -122,10 +101,6 @@ public class TrafficGenerator
                 continue;
             }
             Vehicle vehicle = controller.GenTrafficVehicle(false);
-            if (vehicle == null)
-            {
-                continue;
-            }
             TrafficVehicleCtrl ctrl = vehicle.gameObject.AddComponent<TrafficVehicleCtrl>();
             ctrl.Init_DirX(false, lane, posX, Random.Range(minSpeed, maxSpeed), cross);
         }

@@ -9,10 +9,6 @@ public class VisibleDetect : MonoBehaviour
 
     void Update()
     {
-        Renderer bodyRenderer = GetComponent<Renderer>();
-        if (bodyRenderer != null)
-        {
-            visible = bodyRenderer.isVisible;
-        }
+        visible = GetComponent<Renderer>().isVisible;
     }
 }

@@ -87,9 +87,9 @@ public static class Program
             Engine.Step();
             return "";
         }
-        var go = GameObject.Find(arg);
         if (cmd != "click" && cmd != "down" && cmd != "up")
             return "unknown command " + cmd + "\n";
+        var go = GameObject.Find(arg);
         if (go == null)
             return "no active object " + arg + "\n";
         var button = go.GetComponent<Button>();
@@ -151,7 +151,7 @@ public static class Program
                 .OrderBy(v => v == gpc.playerVehicle ? float.MinValue : v == null ? 0f : v.transform.position.z);
             foreach (var v in cars)
             {
-                if (v == null || !v.gameObject.activeInHierarchy || (v.visible != null && !v.visible.GetComponent<Renderer>().isVisible))
+                if (v == null || !v.gameObject.activeInHierarchy || (v.visible != null && !v.visible.visible))
                     continue;
                 var p = v.transform.position;
                 sb.Append("car ").Append(v.name)

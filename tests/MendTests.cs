@@ -33,15 +33,10 @@ public class MendTests : RunTest
     {
         StartRun();
         NoTraffic();
-        for (float z = 1036; z < 20000; z += 1035.1f)
-        {
-            Player.transform.position = new Vector3(Player.transform.position.x, 0, z);
-            Engine.Step();
-        }
-        Player.transform.position = new Vector3(Player.transform.position.x, 0, 19990);
+        DriveStretchesTo(20000);
         // The points of the 19890 m driven so far, which come at most one a frame.
         Gpc.distanceTravelledScored = 19880;
-        Engine.Step();
+        MovePlayer(19990);
         Run("wait 3");
         Assert.Equal(1, Gpc.distanceTravelledCut);
         ulong score = Gpc.score;

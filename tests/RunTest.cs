@@ -39,6 +39,20 @@ public abstract class RunTest : GameTest
         Engine.Step();
     }
 
+    /// <summary>Puts the player at z for a frame.</summary>
+    protected static void MovePlayer(float z)
+    {
+        Player.transform.position = new Vector3(Player.transform.position.x, 0, z);
+        Engine.Step();
+    }
+
+    /// <summary>Moves the player a stretch and its cross at a time, a frame each, while short of z, so the road is recycled as on the way.</summary>
+    protected static void DriveStretchesTo(float z)
+    {
+        for (float p = Player.transform.position.z + 1035.1f; p < z; p += 1035.1f)
+            MovePlayer(p);
+    }
+
     /// <summary>A traffic car on the lane, the given metres ahead of the player, already at its speed.</summary>
     protected static Vehicle PlaceCar(int lane, float ahead, float speed, bool heavy = false)
     {

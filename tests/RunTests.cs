@@ -75,20 +75,13 @@ public class RunTests : RunTest
         Assert.Equal(2070.2f, first.transform.position.z, 1);
         Assert.True(first.gameObject.activeSelf);
 
-        for (float z = 2071; z < 20000; z += 1035.1f)
-            MovePlayer(z);
+        DriveStretchesTo(20000);
         float roadAhead = Gpc.nextSeg.road.transform.position.z;
         MovePlayer(20001);
         Assert.Equal(1, Gpc.distanceTravelledCut);
         Assert.InRange(Player.transform.position.z, 1, 3);
         Assert.Equal(roadAhead - 20000f, Gpc.nextSeg.road.transform.position.z, 1);
         Assert.InRange(Gpc.GetDistance(), 20001, 20003);
-    }
-
-    static void MovePlayer(float z)
-    {
-        Player.transform.position = new Vector3(Player.transform.position.x, 0, z);
-        Engine.Step();
     }
 
     [Fact]

@@ -17,7 +17,7 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<(MonoBehaviour mb, string method, float time)> invokes = new List<(MonoBehaviour, string, float)>();
         static readonly List<(Object obj, float time)> destroys = new List<(Object, float)>();
-        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+        static readonly Dictionary<(Type, string), (MethodInfo method, bool takesArg)> methods = new Dictionary<(Type, string), (MethodInfo, bool)>();
         static bool building;
         static bool cloning;
         internal static string pendingScene;
@@ -31,7 +31,8 @@ namespace UnityEngine
         /// <summary>Exceptions thrown by scripts; like Unity, the frame goes on after one.</summary>
         public static readonly List<Exception> Errors = new List<Exception>();
 
-        public static IEnumerable<GameObject> SceneObjects { get { return sceneObjects.ToArray(); } }
+        /// <summary>The scene's objects in creation order; whoever adds or destroys objects while walking it takes a copy.</summary>
+        public static IReadOnlyList<GameObject> SceneObjects { get { return sceneObjects; } }
 
         public static void RegisterScene(string name, Action build)
         {
@@ -162,31 +163,29 @@ namespace UnityEngine
 
         // ---- messages ----
 
-        static MethodInfo FindMethod(Type type, string name)
+        static (MethodInfo method, bool takesArg) FindMethod(Type type, string name)
         {
             var key = (type, name);
-            if (methods.TryGetValue(key, out var found))
-                return found;
-            for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-            {
+            if (methods.TryGetValue(key, out var cached))
+                return cached;
+            MethodInfo found = null;
+            for (var t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
                 found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                     .FirstOrDefault(m => m.Name == name && m.GetParameters().Length <= 1);
-                if (found != null)
-                    break;
-            }
-            methods[key] = found;
-            return found;
+            cached = (found, found != null && found.GetParameters().Length == 1);
+            methods[key] = cached;
+            return cached;
         }
 
         /// <summary>Calls a message method by name whatever its access; an exception is logged and the game goes on.</summary>
         internal static void Send(MonoBehaviour mb, string name, object arg)
         {
             var m = FindMethod(mb.GetType(), name);
-            if (m == null)
+            if (m.method == null)
                 return;
             try
             {
-                m.Invoke(mb, m.GetParameters().Length == 1 ? new[] { arg } : null);
+                m.method.Invoke(mb, m.takesArg ? new[] { arg } : null);
             }
             catch (TargetInvocationException e)
             {

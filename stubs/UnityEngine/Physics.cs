@@ -140,39 +140,39 @@ namespace UnityEngine
                 go.transform.position += rb.velocity * dt;
             }
 
-            var solid = all.Where(c => !c.isTrigger).Select(c => (c, c.bounds, c.attachedRigidbody)).ToList();
-            var now = new HashSet<(Collider, Collider)>();
+            var solid = all.Where(c => !c.isTrigger).Select(c => (col: c, box: c.bounds, body: c.attachedRigidbody)).ToList();
+            var now = new Dictionary<(Collider, Collider), Vector3>();
             for (int i = 0; i < solid.Count; i++)
             {
-                if (solid[i].Item3 == null)
+                if (solid[i].body == null)
                     continue;
                 for (int j = 0; j < solid.Count; j++)
                 {
-                    if (i == j || (solid[j].Item3 != null && j < i) || solid[i].Item3 == solid[j].Item3)
+                    if (i == j || (solid[j].body != null && j < i) || solid[i].body == solid[j].body)
                         continue;
-                    if (solid[i].Item2.Intersects(solid[j].Item2))
-                        now.Add((solid[i].c, solid[j].c));
+                    Bounds b1 = solid[i].box, b2 = solid[j].box;
+                    if (!b1.Intersects(b2))
+                        continue;
+                    Vector3 lo = new Vector3(Math.Max(b1.min.x, b2.min.x), Math.Max(b1.min.y, b2.min.y), Math.Max(b1.min.z, b2.min.z));
+                    Vector3 hi = new Vector3(Math.Min(b1.max.x, b2.max.x), Math.Min(b1.max.y, b2.max.y), Math.Min(b1.max.z, b2.max.z));
+                    now[(solid[i].col, solid[j].col)] = (lo + hi) * 0.5f;
                 }
             }
-            foreach (var pair in now)
+            foreach (var contact in now)
             {
-                var b1 = pair.Item1.bounds;
-                var b2 = pair.Item2.bounds;
-                Vector3 lo = new Vector3(Math.Max(b1.min.x, b2.min.x), Math.Max(b1.min.y, b2.min.y), Math.Max(b1.min.z, b2.min.z));
-                Vector3 hi = new Vector3(Math.Min(b1.max.x, b2.max.x), Math.Min(b1.max.y, b2.max.y), Math.Min(b1.max.z, b2.max.z));
-                Vector3 point = (lo + hi) * 0.5f;
+                var pair = contact.Key;
                 string message = touching.Contains(pair) ? "OnCollisionStay" : "OnCollisionEnter";
-                Notify(pair.Item1, pair.Item2, message, point);
-                Notify(pair.Item2, pair.Item1, message, point);
+                Notify(pair.Item1, pair.Item2, message, contact.Value);
+                Notify(pair.Item2, pair.Item1, message, contact.Value);
             }
             foreach (var pair in touching)
-                if (!now.Contains(pair) && !pair.Item1.isDestroyed && !pair.Item2.isDestroyed)
+                if (!now.ContainsKey(pair) && !pair.Item1.isDestroyed && !pair.Item2.isDestroyed)
                 {
                     Notify(pair.Item1, pair.Item2, "OnCollisionExit", Vector3.zero);
                     Notify(pair.Item2, pair.Item1, "OnCollisionExit", Vector3.zero);
                 }
             touching.Clear();
-            touching.UnionWith(now);
+            touching.UnionWith(now.Keys);
         }
 
         /// <summary>Sends the message to the collider's object and, if another, to its rigidbody's.</summary>

@@ -196,18 +196,13 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        public Mesh sharedMesh = new Mesh();
+        Mesh sharedMesh = new Mesh();
         bool instanced;
 
         /// <summary>The object's own copy of the mesh, made on first use.</summary>
         public Mesh mesh
         {
             get { return Engine.OwnCopy(ref sharedMesh, ref instanced, m => new Mesh(m)); }
-            set
-            {
-                sharedMesh = value;
-                instanced = true;
-            }
         }
 
         internal override void OnCloned() { instanced = false; }
@@ -216,18 +211,13 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled = true;
-        public Material sharedMaterial = new Material();
+        Material sharedMaterial = new Material();
         bool instanced;
 
         /// <summary>The renderer's own copy of the material, made on first use.</summary>
         public Material material
         {
             get { return Engine.OwnCopy(ref sharedMaterial, ref instanced, m => new Material(m)); }
-            set
-            {
-                sharedMaterial = value;
-                instanced = true;
-            }
         }
 
         /// <summary>True while the object is within the main camera's far clip distance ahead of it.</summary>
