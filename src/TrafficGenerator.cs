@@ -7,8 +7,9 @@ using UnityEngine;
 /// </summary>
 public class TrafficGenerator
 {
-    // Lanes are filled up to this far ahead of the player.
-    private const float genAhead = 190f;
+    // TrafficVehicleCtrl hands back any car more than 200 ahead of the player, and each car is placed
+    // up to maxGap past the last one, so lanes are filled up to 200 - maxGap ahead.
+    private const float genAhead = 200f - maxGap;
     // The first car of a run is placed this far ahead of the player.
     private const float startAhead = 60f;
     private const float minGap = 12f;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -85,17 +86,31 @@ public class RunTests : RunTest
     }
 
     [Fact]
-    public void TrafficFillsAllLanesWithOncomingCarsOnTheLeft()
+    public void TrafficFillsAllLanesWithOncomingCarsOnTheLeftForTheWholeRun()
     {
         StartRun();
         Run("wait 2");
-        var vehicles = GameObject.Find("Vehicles").transform;
-        var cars = Enumerable.Range(0, vehicles.childCount).Select(i => vehicles.GetChild(i))
-            .Where(t => t.GetComponent<TrafficVehicleCtrl>() != null).Select(t => t.GetComponent<Vehicle>()).ToList();
-        Assert.True(cars.Count >= 5, "cars " + cars.Count);
-        foreach (var car in cars.Where(v => Mathf.Abs(v.driveDir.z) > 0.1f))
+        var first = LaneCars();
+        Assert.True(first.Count >= 5, "cars " + first.Count);
+        foreach (var car in first.Select(c => c.GetComponent<Vehicle>()))
             Assert.Equal(car.roadLine < 3 ? -1f : 1f, car.driveDir.z);
         Assert.Contains(" oncoming at +", Program.Show());
+        // Frame by frame, well past the cars placed at the start, through the traffic.
+        Player.GetComponent<BoxCollider>().enabled = false;
+        float end = Player.transform.position.z + 400;
+        while (Player.transform.position.z < end && !Gpc.isGameEnded)
+            Engine.Step();
+        Assert.False(Gpc.isGameEnded);
+        int ahead = LaneCars().Except(first).Count(c => c.transform.position.z > Player.transform.position.z);
+        Assert.True(ahead >= 5, "cars made on the way, ahead " + ahead);
+    }
+
+    /// <summary>The traffic cars driving along the lanes, not across a cross.</summary>
+    static List<TrafficVehicleCtrl> LaneCars()
+    {
+        var vehicles = GameObject.Find("Vehicles").transform;
+        return Enumerable.Range(0, vehicles.childCount).Select(i => vehicles.GetChild(i).GetComponent<TrafficVehicleCtrl>())
+            .Where(c => c != null && Mathf.Abs(c.GetComponent<Vehicle>().driveDir.z) > 0.1f).ToList();
     }
 
     [Fact]
