@@ -103,5 +103,9 @@ static class MenuScenes
     {
         Build.MainCamera(new Vector3(0f, 3f, -8f), 1000f);
         Build.Sound();
+        var canvas = Build.Node("Canvas", null, typeof(RectTransform));
+        var menu = canvas.AddComponent<OptionMenu>();
+        menu.muteToggle = Build.Node("Mute", canvas.transform, typeof(RectTransform)).AddComponent<Toggle>();
+        Build.Button("Quit", canvas.transform, menu.OnClickQuit);
     }
 }

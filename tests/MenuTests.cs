@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 5: the main menu, the car selection (browse, buy, upgrade, start) and the ranking screen.</summary>
+/// <summary>Issue 5: the main menu, the car selection (browse, buy, upgrade, start) and the ranking screen; issue 11: the Option screen.</summary>
 public class MenuTests : GameTest
 {
     static int Coins => PlayerPrefs.GetInt("Coin");
@@ -105,6 +105,24 @@ public class MenuTests : GameTest
         Assert.Equal("--", Shown("Distance6"));
         Run("click Quit");
         Assert.Equal("MainMenuNew", Engine.SceneName);
+    }
+
+    [Fact]
+    public void MuteOnTheOptionScreenIsStoredAndPausesSoundUntilTurnedOff()
+    {
+        Run("click Option", "toggle Mute on", "click Quit");
+        Assert.Equal("MainMenuNew", Engine.SceneName);
+        Assert.Equal(1, PlayerPrefs.GetInt("Mute"));
+        Assert.True(AudioListener.pause);
+        PlayerPrefs.SetInt("Tutorial", 0);
+        Run("click Play", "click Start");
+        Assert.Equal("GamePlay", Engine.SceneName);
+        Assert.True(AudioListener.pause);
+        Run("click Pause", "click Quit", "click Option");
+        Assert.Equal("on", Shown("Mute"));
+        Run("toggle Mute off");
+        Assert.Equal(0, PlayerPrefs.GetInt("Mute"));
+        Assert.False(AudioListener.pause);
     }
 
     [Fact]
