@@ -604,13 +604,9 @@ public class GamePlayController : MonoBehaviour {
 		}
 
 		if (!isGameEnded) {
-			// Before the first cut, the 100 m start offset is removed from the count.
-			if (distanceTravelledCut == 0) {
-				distanceTravelled = Mathf.RoundToInt(playerVehicle.transform.position.z - playerStartPos);
-			}
-			else {
-				distanceTravelled = Mathf.RoundToInt(playerVehicle.transform.position.z);
-			}
+			// The 100 m start offset is removed from the count before and after each cut: a cut moves
+			// the world back by exactly distanceCut, so the distance runs on without a jump.
+			distanceTravelled = Mathf.RoundToInt(playerVehicle.transform.position.z - playerStartPos);
 		}
 		double dis = GetDistance();
 		// One point per 10 m, at most one per frame. For example, distance 21 with 10 already
@@ -622,7 +618,7 @@ public class GamePlayController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// After one cut at z 500: 1 × 20000 + 500 = 20500.
+	/// After one cut at z 500: 1 × 20000 + 500 - 100 = 20400.
 	/// </summary>
 	public double GetDistance() {
 		double dis = distanceTravelledCut * distanceCut + distanceTravelled;

@@ -123,9 +123,8 @@ public class PlayerVehicleCtrl : MonoBehaviour
         bool overtakeComplete;
         bool overtakeLateral;
 
-        // The overtake completes once turnProcess first passes 0.75 while the previous frame was
-        // below 0.8. It fires once per lane change.
-        if(lastTurnProcess < 0.8f && myVehicle.turnProcess > 0.75f)
+        // The overtake completes on the frame turnProcess passes 0.75. It fires once per lane change.
+        if(lastTurnProcess <= 0.75f && myVehicle.turnProcess > 0.75f)
             overtakeComplete = true;
         else
             overtakeComplete = false;

@@ -78,11 +78,14 @@ public class RunTests : RunTest
 
         DriveStretchesTo(20000);
         float roadAhead = Gpc.nextSeg.road.transform.position.z;
+        float z = Player.transform.position.z;
+        double distance = Gpc.GetDistance();
         MovePlayer(20001);
         Assert.Equal(1, Gpc.distanceTravelledCut);
         Assert.InRange(Player.transform.position.z, 1, 3);
         Assert.Equal(roadAhead - 20000f, Gpc.nextSeg.road.transform.position.z, 1);
-        Assert.InRange(Gpc.GetDistance(), 20001, 20003);
+        double driven = Player.transform.position.z + 20000 - z;
+        Assert.InRange(Gpc.GetDistance() - distance, driven - 1, driven + 1);
     }
 
     [Fact]
@@ -166,6 +169,21 @@ public class RunTests : RunTest
         Assert.Equal(15, Bonus());
         Assert.Contains("GoodMsg(Clone): Good +5", Program.Show());
         Assert.False(Player.collided);
+    }
+
+    [Fact]
+    public void CuttingInJustAheadOfACarPaysPerfectOnce()
+    {
+        StartRun();
+        NoTraffic();
+        Run("wait 3");
+        // At this speed the turn moves about 0.04 a frame, so one frame lands between 0.75 and 0.8.
+        var car = PlaceCar(4, 0, Player.curSpeed);
+        float gap = Player.GetComponent<BoxCollider>().bounds.min.z - car.GetComponent<BoxCollider>().bounds.max.z;
+        car.transform.position += new Vector3(0, 0, gap - 1f);
+        Run("click Right", "wait 1");
+        Assert.Equal(10, Bonus());
+        Assert.Single(Program.Show().Split('\n'), l => l.StartsWith("PerfectMsg(Clone)"));
     }
 
     /// <summary>The score less the distance points, before the first checkpoint.</summary>
