@@ -158,7 +158,7 @@ public static class Program
                   .Append(" lane ").Append(v.roadLine)
                   .Append(" x ").Append(p.x.ToString("f1", CultureInfo.InvariantCulture))
                   .Append(v.driveDir.z < -0.1f ? " oncoming" : Mathf.Abs(v.driveDir.x) > 0.1f ? " crossing" : "")
-                  .Append(v == gpc.playerVehicle ? "" : " at " + (p.z - playerZ).ToString("+0.0;-0.0", CultureInfo.InvariantCulture) + " m")
+                  .Append(v == gpc.playerVehicle ? "" : " at " + (p.z - playerZ).ToString("+0.0;-0.0;+0.0", CultureInfo.InvariantCulture) + " m")
                   .Append(v.collided ? " crashed" : "")
                   .Append('\n');
             }
