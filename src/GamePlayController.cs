@@ -382,7 +382,7 @@ public class GamePlayController : MonoBehaviour {
 						if (shortCount >= 3) {
 							GameObject go = Instantiate<GameObject>(sideTrees[0]);
 							go.transform.SetParent(seg.transform);
-							go.transform.position = new Vector3( -RoadModel.sideWalkFar,0f, to[i] - from[i]);
+							go.transform.position = new Vector3( i == 0 ? -RoadModel.sideWalkFar : RoadModel.sideWalkFar,0f, (from[i] + to[i]) / 2);
 							go.transform.Rotate(0, Random.Range(0, 4) * 90, 0);
 							go.transform.localScale = new Vector3( 1.5f,1.5f,1.5f);
 							break;

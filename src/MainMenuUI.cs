@@ -42,7 +42,8 @@ public class MainMenuUI : MonoBehaviour
         mainMenu.SetActive(true);
         playerSelection.SetActive(false);
 
-        PlayerPrefs.SetInt("Coin", 999999999);
+        // A first start gets 999999999 coins; a saved balance is kept.
+        PlayerPrefs.SetInt("Coin", PlayerPrefs.GetInt("Coin", 999999999));
         coinText.text = PlayerPrefs.GetInt("Coin", 0).ToString();
         
         Umeng.Analytics.StartWithAppKeyAndChannelId("YOUR_UMENG_APP_KEY", "AppStore");
@@ -87,6 +88,7 @@ public class MainMenuUI : MonoBehaviour
     {
         SoundController.instance.PlayButtonClick();
         PlayerPrefs.SetInt("Coin", PlayerPrefs.GetInt("Coin") + 5000);
+        coinText.text = PlayerPrefs.GetInt("Coin").ToString();
     }
 
     public void OnLikeUs()
@@ -114,6 +116,7 @@ public class MainMenuUI : MonoBehaviour
         if (Input.GetKeyUp(KeyCode.M))
         {
             PlayerPrefs.SetInt("Coin", PlayerPrefs.GetInt("Coin") + 1000);
+            coinText.text = PlayerPrefs.GetInt("Coin").ToString();
         }
     }
 }

@@ -146,7 +146,7 @@ public class PlayerVehicleCtrl : MonoBehaviour
             // The mask selects only physics layer 8.
             const int layer = (1 << 8);
             Vector3 direction = -myVehicle.driveDir;
-            var myCollider = GetComponent<BoxCollider>();
+            var myCollider = myVehicle.GetActiveBox();
             // The ray is cast backward from just behind our collider in the destination lane, up
             // to 5 units. A hit closer than 2.5 counts as perfect.
             float posX = RoadLines.xPosition[myVehicle.roadLine + myVehicle.dstRoadLineDir];
@@ -175,7 +175,7 @@ public class PlayerVehicleCtrl : MonoBehaviour
 
             const int layer = (1 << 8);
             Vector3 direction = myVehicle.driveDir;
-            var myCollider = GetComponent<BoxCollider>();
+            var myCollider = myVehicle.GetActiveBox();
             var start = new Vector3(transform.position.x, 0.5f, myCollider.bounds.max.z + 0.01f);
             Ray ray = new Ray(start, direction);
 

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Cycle: Recovery fills curSkillPoint, Ready allows Cast, Casting runs until OnCastEnd, then back
-/// to Recovery with zero points.
+/// to Recovery with zero points, or full ones after a Cancel with cancelReturnSp.
 /// </summary>
 public abstract class Skill
 {
@@ -84,6 +84,10 @@ public abstract class Skill
             if (!cancelReturnSp)
             {
                 curSkillPoint = 0;
+            }
+            else
+            {
+                curSkillPoint = maxSkillPoint;
             }
         }
     }

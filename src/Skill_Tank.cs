@@ -67,7 +67,7 @@ class Skill_Tank : Skill
                 // Only colliders on layer 8 are hit by the box cast.
                 const int layerMask = 1 << 8;
 
-                BoxCollider box = vehicle.GetComponent<BoxCollider>();
+                BoxCollider box = vehicle.GetActiveBox();
 
                 // Starts just inside the front edge of the active collider at height 0.5, sweeping
                 // forward up to 50 units.

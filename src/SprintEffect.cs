@@ -186,6 +186,7 @@ public class SprintEffect : MonoBehaviour
     public void StartSprint(float duration = durationTime)
     {
         sprintDuration = duration;
+        sprintTimer = 0;
         sprint = true;
         Color tempColor = color;
         tempColor.a = sprintStartAlpha;

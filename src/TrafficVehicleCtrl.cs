@@ -44,9 +44,9 @@ public class TrafficVehicleCtrl : MonoBehaviour {
         // Light cars get a random temperament; heavy cars never overtake and stay close to their
         // spawn speed.
         if (!isHeavy) {
-            // The int overload excludes 100, so the roll is 1..99. A larger speedFactor comes with
+            // The int overload excludes 100, so the roll is 0..99. A larger speedFactor comes with
             // a shorter wait before overtaking.
-            int randomNumber = Random.Range(1, 100);
+            int randomNumber = Random.Range(0, 100);
             if (randomNumber < 1) {
                 aiTakeOverMode = TakeOverMode.Crazy;
                 speedFactor = Random.Range(1.8f, 2.2f);
@@ -171,10 +171,12 @@ public class TrafficVehicleCtrl : MonoBehaviour {
             if (transform.position.z > playerVehicle.transform.position.z + 200.0f) {
                 GamePlayController.instance.DeleteTrafficVehicle(this.gameObject, isHeavy);
                 Destroy(this);
+                return;
             }
             else if (transform.position.z < playerVehicle.transform.position.z - 60.0f) {
                 GamePlayController.instance.DeleteTrafficVehicle(this.gameObject, isHeavy);
                 Destroy(this);
+                return;
             }
         }
 

@@ -114,6 +114,19 @@ public class Vehicle : MonoBehaviour {
 			}
 		}
 	}
+
+	/// <summary>
+	/// The enabled box collider, else the first. The tank car swaps between two while its skill
+	/// runs, and a disabled collider's bounds are empty.
+	/// </summary>
+	public BoxCollider GetActiveBox(){
+		foreach(var box in GetComponents<BoxCollider>()) {
+			if(box.enabled) {
+				return box;
+			}
+		}
+		return GetComponent<BoxCollider>();
+	}
 	public enum AccelMode : int {
 		Accel = 0,
 		Brake = 1,
@@ -207,10 +220,11 @@ public class Vehicle : MonoBehaviour {
 		}
 		if(mode == AccelMode.Turbo) {
 			if(curSpeed > maxSpeed + 0.01f){
-				// Entering turbo while already above maxSpeed shortens the timer by the share of
-				// the boost range already used. With max 30, turbo 40, current 35 and a duration
-				// of 5 s, the timer is (1 - 0.5)·5 = 2.5 s.
-				turboTimer = (1 - ((curSpeed - maxSpeed)/(turboSpeed-maxSpeed))) * turboDuration;
+				// Entering turbo while already above maxSpeed skips the share of the ramp (the
+				// first half of the duration) already used. With max 30, turbo 40, current 35 and
+				// a duration of 5 s, the timer is (1 - 0.5·0.5)·5 = 3.75 s, and the ramp goes on
+				// from 35.
+				turboTimer = (1 - 0.5f * ((curSpeed - maxSpeed)/(turboSpeed-maxSpeed))) * turboDuration;
 			} else {
 				turboTimer = turboDuration;
 			}

@@ -25,7 +25,7 @@ public class MenuTests : GameTest
     [Fact]
     public void BuyingALockedCarTakesItsPriceAndUnlocksIt()
     {
-        PlayerPrefs.SetInt("Coin", 20000); // a player's balance (the menu's start sets 999999999)
+        PlayerPrefs.SetInt("Coin", 20000); // a player's balance (a first start gives 999999999)
         Run("click Play", "click Next");
         Assert.Equal("5000coins", Shown("Price"));
         Assert.DoesNotContain("[Start]", Program.Show());
@@ -126,11 +126,13 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void MoneyAdds5000Coins()
+    public void MoneyAdds5000CoinsToTheBalanceKeptFromTheLastStart()
     {
-        int before = Coins;
+        PlayerPrefs.SetInt("Coin", 20000);
+        Program.Boot();
+        Assert.Equal("20000", Shown("Coins"));
         Run("click Money");
-        Assert.Equal(before + 5000, Coins);
+        Assert.Equal(25000, Coins);
     }
 
     [Fact]

@@ -221,6 +221,19 @@ public class RunTests : RunTest
     }
 
     [Fact]
+    public void TurboEnteredAboveTopSpeedRampsOnFromThere()
+    {
+        StartRun();
+        NoTraffic();
+        Run("wait 10");
+        float half = (Player.maxSpeed + Player.turboSpeed) / 2;
+        Player.SetCurSpeed(half);
+        Run("click TurboButton");
+        Assert.Equal(Vehicle.AccelMode.Turbo, Player.accelMode);
+        Assert.InRange(Player.curSpeed, half - 0.5f, half + 0.5f);
+    }
+
+    [Fact]
     public void CrashIntoACarStoppedAheadEndsTheRunAndTheEndMenuShows2sLater()
     {
         StartRun();

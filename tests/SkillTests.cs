@@ -112,7 +112,7 @@ public class SkillTests : RunTest
     }
 
     [Fact]
-    public void TankShootsTheCarAheadWhileInvincible()
+    public void TankShootsTheCarAheadWhileInvincibleAndCutsInForTheBonus()
     {
         Drive(5);
         var car = PlaceCar(3, 25, 10);
@@ -121,6 +121,12 @@ public class SkillTests : RunTest
         Run("wait 1");
         Assert.True(car.beenKnockAway && car.collided);
         Assert.False(Player.collided);
+        // The tank form's box is the enabled one: cutting in just ahead of a car pays Perfect.
+        var behind = PlaceCar(4, 0, Player.curSpeed);
+        float gap = Player.GetActiveBox().bounds.min.z - behind.GetComponent<BoxCollider>().bounds.max.z;
+        behind.transform.position += new Vector3(0, 0, gap - 1f);
+        Run("click Right", "wait 1");
+        Assert.Contains("PerfectMsg(Clone): Perfect +10", Program.Show());
     }
 
     [Fact]

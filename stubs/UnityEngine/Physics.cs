@@ -60,11 +60,13 @@ namespace UnityEngine
         public Vector3 center;
         public Vector3 size = Vector3.one;
 
-        /// <summary>The world box around the rotated and scaled collider.</summary>
+        /// <summary>The world box around the rotated and scaled collider; empty, as in Unity, while it is off.</summary>
         public override Bounds bounds
         {
             get
             {
+                if (!enabled || !gameObject.activeInHierarchy)
+                    return new Bounds();
                 Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
                 Vector3 max = -min;
                 for (int i = 0; i < 8; i++)
