@@ -61,4 +61,13 @@ public abstract class RunTest : GameTest
         v.SetInitSpeed(speed);
         return v;
     }
+
+    /// <summary>A traffic car on the lane at the player's speed, its front 1 m behind the player's active box.</summary>
+    protected static Vehicle PlaceCarJustBehind(int lane)
+    {
+        var car = PlaceCar(lane, 0, Player.curSpeed);
+        float gap = Player.GetActiveBox().bounds.min.z - car.GetComponent<BoxCollider>().bounds.max.z;
+        car.transform.position += new Vector3(0, 0, gap - 1f);
+        return car;
+    }
 }

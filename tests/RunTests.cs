@@ -178,9 +178,7 @@ public class RunTests : RunTest
         NoTraffic();
         Run("wait 3");
         // At this speed the turn moves about 0.04 a frame, so one frame lands between 0.75 and 0.8.
-        var car = PlaceCar(4, 0, Player.curSpeed);
-        float gap = Player.GetComponent<BoxCollider>().bounds.min.z - car.GetComponent<BoxCollider>().bounds.max.z;
-        car.transform.position += new Vector3(0, 0, gap - 1f);
+        PlaceCarJustBehind(4);
         Run("click Right", "wait 1");
         Assert.Equal(10, Bonus());
         Assert.Single(Program.Show().Split('\n'), l => l.StartsWith("PerfectMsg(Clone)"));

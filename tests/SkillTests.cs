@@ -122,9 +122,7 @@ public class SkillTests : RunTest
         Assert.True(car.beenKnockAway && car.collided);
         Assert.False(Player.collided);
         // The tank form's box is the enabled one: cutting in just ahead of a car pays Perfect.
-        var behind = PlaceCar(4, 0, Player.curSpeed);
-        float gap = Player.GetActiveBox().bounds.min.z - behind.GetComponent<BoxCollider>().bounds.max.z;
-        behind.transform.position += new Vector3(0, 0, gap - 1f);
+        PlaceCarJustBehind(4);
         Run("click Right", "wait 1");
         Assert.Contains("PerfectMsg(Clone): Perfect +10", Program.Show());
     }
