@@ -3,7 +3,6 @@ internal class RoadLines
 	public enum State
 	{
 		Forward = 0,
-		KeepForward = Forward,
 		Backward,
         Invalid,
 	}

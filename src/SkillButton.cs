@@ -55,7 +55,7 @@ public class SkillButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
             processText.text = "Click!";
             processImage.fillAmount = 0;
         }
-        else if(skill.state == SkillState.CASTING)
+        else if(skill.state == SkillState.Casting)
         {
             ready.SetActive(false);
             active.SetActive(true);

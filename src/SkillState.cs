@@ -4,6 +4,5 @@ public enum SkillState
 {
     Ready,
     Casting,
-    Recovery,
-    CASTING = Casting
+    Recovery
 }

@@ -27,7 +27,7 @@ class Skill_Onslaught : Skill
     public override void OnUpdate()
     {
         base.OnUpdate();
-        if (state == SkillState.CASTING)//引导
+        if (state == SkillState.Casting)//引导
         {
             if (vehicle.curSpeed < vehicle.maxSpeed)
             {

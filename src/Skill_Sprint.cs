@@ -18,7 +18,7 @@ class Skill_Sprint : Skill
     public override void OnUpdate()
     {
         base.OnUpdate();
-        if (state == SkillState.CASTING)//引导
+        if (state == SkillState.Casting)//引导
         {
             // No forced speed-up while braking, so the player can still slow down.
             if (vehicle.accelMode != Vehicle.AccelMode.Brake)

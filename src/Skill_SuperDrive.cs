@@ -115,7 +115,7 @@ class Skill_SuperDrive : Skill
     public override void OnUpdate()
     {
         base.OnUpdate();
-        if (state == SkillState.CASTING)//引导
+        if (state == SkillState.Casting)//引导
         {
             if (null != effectHighSpeed)
             {

@@ -57,7 +57,7 @@ class Skill_Tank : Skill
     public override void OnUpdate()
     {
         base.OnUpdate();
-        if (state == SkillState.CASTING)//引导
+        if (state == SkillState.Casting)//引导
         {
             fireTimer -= Time.deltaTime;
             // No shot is fired while the vehicle is turning.

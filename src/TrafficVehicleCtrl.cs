@@ -82,7 +82,7 @@ public class TrafficVehicleCtrl : MonoBehaviour {
         // The lane index gives the x offset; the lane state decides whether the car faces +z or
         // -z.
         this.transform.position = new Vector3(RoadLines.xPosition[r], 0.0f, pos);
-        if (RoadLines.state[r] == RoadLines.State.KeepForward) {
+        if (RoadLines.state[r] == RoadLines.State.Forward) {
             myVehicle.driveDir = Vector3.forward;
             this.transform.eulerAngles = new Vector3(0.0f, 0.0f, 0.0f);
         }
@@ -116,7 +116,7 @@ public class TrafficVehicleCtrl : MonoBehaviour {
         // The negated lane offset plus the crossing's z maps the main-road lane layout onto the
         // cross road.
         this.transform.position = new Vector3(posX, 0.0f, -RoadLines.xPosition[r] + cross.transform.position.z);
-        if (RoadLines.state[r] == RoadLines.State.KeepForward) {
+        if (RoadLines.state[r] == RoadLines.State.Forward) {
             myVehicle.driveDir = Vector3.right;
             this.transform.eulerAngles = new Vector3(0.0f, 90.0f, 0.0f);
         }
