@@ -146,14 +146,12 @@ class Skill_Jump : Skill
         // Only colliders on layer 8 are hit.
         var layerMask = 1 << 8;
         var collider = vehicle.GetComponent<BoxCollider>();
-        // The first vector is the cast's centre, 0.1 past the collider's largest world z; the
-        // second is its half size, for a 3 × 1 × 0.1 box.
-        var halfExtends = new Vector3(vehicle.transform.position.x, 0.5f, collider.bounds.max.z + 0.1f);
-        var hightLength = new Vector3(1.5f, 0.5f, 0.05f);
+        // A 3 × 1 × 0.1 box, centred 0.1 past the collider's largest world z.
+        var center = new Vector3(vehicle.transform.position.x, 0.5f, collider.bounds.max.z + 0.1f);
+        var halfExtents = new Vector3(1.5f, 0.5f, 0.05f);
         RaycastHit hitInfo;
-        hitInfo = new RaycastHit();
 
-        if (Physics.BoxCast(halfExtends, hightLength, vehicle.driveDir, out hitInfo, Quaternion.identity, distance, layerMask))
+        if (Physics.BoxCast(center, halfExtents, vehicle.driveDir, out hitInfo, Quaternion.identity, distance, layerMask))
         {
             Vehicle hitVehicle = hitInfo.collider.GetComponent<Vehicle>();
             TrafficVehicleCtrl trafficVehicle = hitInfo.collider.GetComponent<TrafficVehicleCtrl>();
