@@ -621,8 +621,7 @@ public class GamePlayController : MonoBehaviour {
 	/// After one cut at z 500: 1 × 20000 + 500 - 100 = 20400.
 	/// </summary>
 	public double GetDistance() {
-		double dis = distanceTravelledCut * distanceCut + distanceTravelled;
-		return dis;
+		return distanceTravelledCut * distanceCut + distanceTravelled;
 	}
 
 	//=====================

@@ -99,8 +99,8 @@ public class GameUI : MonoBehaviour
         if (GPC.isGameEnded)
             return;
         
-        // The bar shows the displayed fill, not the real fuel. Line 119 eases it toward the real
-        // value at 0.5 per second, so a refill from 0.2 to 1.0 takes 1.6 s.
+        // The bar shows the displayed fill, not the real fuel. The MoveTowards below eases it toward
+        // the real value at 0.5 per second, so a refill from 0.2 to 1.0 takes 1.6 s.
         float amountC = gasoilneBar.fillAmount;
         float amountT = GPC.playerCtrl.curGasoline / GPC.playerVehicle.maxGasoline;
         
@@ -125,7 +125,6 @@ public class GameUI : MonoBehaviour
             gasoilneBar.color = gasoilneBarColorGrow;
         }
         amountC = Mathf.MoveTowards(amountC, amountT, Time.deltaTime * .5f);
-        gasoilneBar.fillAmount = amountC;
         gasoilneBar.fillAmount = amountC;
 
         // Assumes checkpoints are 1000 units apart along z. For example, 250 units left gives

@@ -61,9 +61,6 @@ public class MinEffect : MonoBehaviour
 
     private void _Init()
     {
-        MeshFilter meshF = gameObject.GetComponent<MeshFilter>();
-        MeshRenderer mr = gameObject.GetComponent<MeshRenderer>();
-
         Mesh m = GetComponent<MeshFilter>().mesh;
         GetComponent<MeshRenderer>().material.mainTexture = texture;
         GetComponent<MeshRenderer>().material.color = color;

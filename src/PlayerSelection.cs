@@ -183,7 +183,7 @@ public class PlayerSelection : MonoBehaviour
 
         for(int i=0; i<VehicleInfo.instance.vehicleModels.Length; i++)
         {
-            GameObject obj = GameObject.Instantiate(VehicleInfo.instance.vehicleModels[i]) as GameObject;
+            GameObject obj = GameObject.Instantiate(VehicleInfo.instance.vehicleModels[i]);
             obj.transform.SetParent(showPlace);
             obj.transform.localPosition = Vector3.zero;
             obj.SetActive(false);

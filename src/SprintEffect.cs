@@ -188,9 +188,7 @@ public class SprintEffect : MonoBehaviour
         sprintDuration = duration;
         sprintTimer = 0;
         sprint = true;
-        Color tempColor = color;
-        tempColor.a = sprintStartAlpha;
-        // Starts the stretch from 1; tempColor above is not applied to anything.
+        // Starts the stretch from 1.
         sprintScale = startScale;
     }
 

@@ -214,7 +214,7 @@ public class TrafficVehicleCtrl : MonoBehaviour {
             // not hit itself.
             Vector3 checkBoxCenter = new Vector3(transform.position.x, 0.5f, myVehicle.driveDir.z > 0.0f ? myCollider.bounds.max.z + 0.1f : myCollider.bounds.min.z - 0.1f);
             Vector3 checkBoxSize = new Vector3(1.5f, 0.5f, aiTime);
-            RaycastHit hit = new RaycastHit();
+            RaycastHit hit;
             Debug.DrawLine(checkBoxCenter, checkBoxCenter + frontVehicleCheckDistance * myVehicle.driveDir);
 
             if (Physics.BoxCast(checkBoxCenter, checkBoxSize, myVehicle.driveDir, out hit, Quaternion.identity, frontVehicleCheckDistance2, mask)) {
@@ -255,7 +255,7 @@ public class TrafficVehicleCtrl : MonoBehaviour {
             // Cross-road cars run the same check along x, with one distance for every vehicle.
             Vector3 checkBoxCenter = new Vector3(myVehicle.driveDir.x > 0.0f ? myCollider.bounds.max.x + 0.1f : myCollider.bounds.min.x - 0.1f, 0.5f, transform.position.z);
             Vector3 checkBoxSize = new Vector3(aiTime, 0.5f, 1.5f);
-            RaycastHit hit = new RaycastHit();
+            RaycastHit hit;
             Debug.DrawLine(checkBoxCenter, checkBoxCenter + frontVehicleCheckDistance * myVehicle.driveDir);
             if (Physics.BoxCast(checkBoxCenter, checkBoxSize, myVehicle.driveDir, out hit, Quaternion.identity, frontVehicleCheckDistance2, mask)) {
                 if (hit.collider.name.Contains("CrossCheck")) {
