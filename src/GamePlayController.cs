@@ -155,8 +155,8 @@ public class GamePlayController : MonoBehaviour {
 		playerVehicle = car.GetComponent<Vehicle>();
 		car.name = "Player-"+VehicleInfo.instance.GetCurModel().name;
 		playerFollow.target = car.transform;
-		// The first checkpoint is one stretch past the start position: 100 + 1000.
-		nextCheckPoint = 1100f;
+		// The first checkpoint is one stretch past the start position.
+		nextCheckPoint = playerStartPos + checkPointDis;
 		score = 0;
 		OnGameStart();
 	}

@@ -127,9 +127,8 @@ public class GameUI : MonoBehaviour
         amountC = Mathf.MoveTowards(amountC, amountT, Time.deltaTime * .5f);
         gasoilneBar.fillAmount = amountC;
 
-        // Assumes checkpoints are 1000 units apart along z. For example, 250 units left gives
-        // 0.75.
-        float checkPointProcessing = 1.0f - (GPC.nextCheckPoint - GPC.playerVehicle.transform.position.z) / 1000.0f;
+        // Checkpoints are checkPointDis apart along z. For example, 250 units left gives 0.75.
+        float checkPointProcessing = 1.0f - (GPC.nextCheckPoint - GPC.playerVehicle.transform.position.z) / GamePlayController.checkPointDis;
         checkPointBar.fillAmount = checkPointProcessing;
 
         double dis = GamePlayController.instance.GetDistance();

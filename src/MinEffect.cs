@@ -253,8 +253,7 @@ public class MinEffect : MonoBehaviour
     {
         if (m_AnimTimer > 0f)
         {
-            // 96 equals frameCount * 16 * 2 and must change with frameCount.
-            Color[] colors = new Color[96];
+            Color[] colors = new Color[frameCount * 16 * 2];
             m_AnimTimer -= Time.deltaTime;
             if (m_AnimTimer <= 0f)
             {

@@ -20,7 +20,7 @@ public class RankingMenu : MonoBehaviour
     {
         Ranking.Load();
 
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < Ranking.recordCount; i++)
         {
             // Zero marks an empty slot, so it is shown as "--".
             if (Ranking.RecordScore(i) == 0)
