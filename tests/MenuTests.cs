@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 5: the main menu, the car selection (browse, buy, upgrade, start) and the ranking screen; issue 11: the Option screen.</summary>
+/// <summary>The main menu, the car selection (browse, buy, upgrade, start), the ranking screen and the Option screen.</summary>
 public class MenuTests : GameTest
 {
     static int Coins => PlayerPrefs.GetInt("Coin");

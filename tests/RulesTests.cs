@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 3: the game's rules outside a run: saved car progress, the crossing lights, the ranking table.</summary>
+/// <summary>The game's rules outside a run: saved car progress, the crossing lights, the ranking table.</summary>
 public class RulesTests : GameTest
 {
     [Fact]

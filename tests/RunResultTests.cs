@@ -1,8 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>The three places a run gave a wrong result.</summary>
-public class MendTests : RunTest
+/// <summary>What a run leaves and keeps: its ranking entry, its sound, its distance points past the 20000 m cut.</summary>
+public class RunResultTests : RunTest
 {
     [Fact]
     public void AFinishedRunAppearsOnTheRankingScreen()
