@@ -64,8 +64,6 @@ public class PlayerVehicleCtrl : MonoBehaviour
         myVehicle.driveDir = Vector3.forward;
         myVehicle.transform.position = new Vector3(RoadLines.xPosition[myVehicle.roadLine], 0.0f, startPos);
 
-        transform.tag = "PlayerVehicle";
-
         tag = "PlayerVehicle";
 		myVehicle.ApplyLevelUp (myIdx);
         myVehicle.InitAttrInGame();

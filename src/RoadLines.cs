@@ -29,6 +29,6 @@ internal class RoadLines
         state[2] = State.Backward;
 		state[3] = State.Forward;
 		state[4] = State.Forward;
-		state[4] = State.Forward;
+		state[5] = State.Forward;
 	}
 }

@@ -335,7 +335,6 @@ public class Vehicle : MonoBehaviour {
 		beenKnockAway = true;
 		collided = true;
 		rdSpeed = 0;
-		collided = true;
 		accelMode = AccelMode.Brake;
 	}
 
@@ -353,7 +352,6 @@ public class Vehicle : MonoBehaviour {
 		collided = true;
 		GetComponent<Rigidbody>().drag = 18;
 		rdSpeed = 0;
-		collided = true;
 		accelMode = AccelMode.Brake;
 	}
 	void Awake () {
