@@ -259,11 +259,8 @@ namespace UnityEngine
                 return;
             foreach (var node in Tree(go).ToArray())
                 foreach (var c in node.components.ToArray())
-                    if (c is MonoBehaviour mb && mb.enableSent && !node.activeInHierarchy)
-                    {
-                        mb.enableSent = false;
-                        Send(mb, "OnDisable", null);
-                    }
+                    if (c is MonoBehaviour mb && !node.activeInHierarchy)
+                        SendDisable(mb);
         }
 
         internal static void EnabledChanged(MonoBehaviour mb)
@@ -275,11 +272,17 @@ namespace UnityEngine
                 mb.enableSent = true;
                 Send(mb, "OnEnable", null);
             }
-            else if (!mb.enabledValue && mb.enableSent)
-            {
-                mb.enableSent = false;
-                Send(mb, "OnDisable", null);
-            }
+            else if (!mb.enabledValue)
+                SendDisable(mb);
+        }
+
+        /// <summary>OnDisable, once after each OnEnable.</summary>
+        static void SendDisable(MonoBehaviour mb)
+        {
+            if (!mb.enableSent)
+                return;
+            mb.enableSent = false;
+            Send(mb, "OnDisable", null);
         }
 
         // ---- destroy ----
@@ -324,11 +327,7 @@ namespace UnityEngine
                 return;
             if (c is MonoBehaviour mb)
             {
-                if (mb.enableSent)
-                {
-                    mb.enableSent = false;
-                    Send(mb, "OnDisable", null);
-                }
+                SendDisable(mb);
                 if (mb.awoken)
                     Send(mb, "OnDestroy", null);
                 behaviours.Remove(mb);

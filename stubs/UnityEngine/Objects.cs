@@ -268,11 +268,7 @@ namespace UnityEngine
             Quaternion wr = rotation;
             Vector3 ws = lossyScale;
             bool wasActive = gameObject.activeInHierarchy;
-            if (parentValue != null)
-                parentValue.children.Remove(this);
-            parentValue = p;
-            if (p != null)
-                p.children.Add(this);
+            SetParentQuiet(p);
             if (worldPositionStays)
             {
                 position = wp;
