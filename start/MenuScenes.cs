@@ -47,12 +47,12 @@ static class MenuScenes
             ps.OnClickSpeedUpdate, ps.OnClickAceelUpdate, ps.OnClickTurningUpdate,
             ps.OnClickBrakeUpdate, ps.OnClickGasolineUpdate, ps.OnClickSkillUpdate,
         };
-        ps.attrUpdateButton = new Button[6];
-        ps.attrRate = new Image[6];
-        ps.attrLevelRate = new Image[6];
-        ps.levelText = new Text[6];
-        ps.costText = new Text[6];
-        for (int i = 0; i < 6; i++)
+        ps.attrUpdateButton = new Button[Attrs.Length];
+        ps.attrRate = new Image[Attrs.Length];
+        ps.attrLevelRate = new Image[Attrs.Length];
+        ps.levelText = new Text[Attrs.Length];
+        ps.costText = new Text[Attrs.Length];
+        for (int i = 0; i < Attrs.Length; i++)
         {
             string a = Attrs[i];
             ps.attrUpdateButton[i] = Build.Button("Upgrade" + a, p, upgrades[i]);
@@ -89,9 +89,9 @@ static class MenuScenes
         Build.Sound();
         var canvas = Build.Node("Canvas", null, typeof(RectTransform));
         var menu = canvas.AddComponent<RankingMenu>();
-        menu.scoreText = new Text[6];
-        menu.disText = new Text[6];
-        for (int i = 0; i < 6; i++)
+        menu.scoreText = new Text[global::Ranking.recordCount];
+        menu.disText = new Text[global::Ranking.recordCount];
+        for (int i = 0; i < global::Ranking.recordCount; i++)
         {
             menu.scoreText[i] = Build.Text("Score" + (i + 1), canvas.transform);
             menu.disText[i] = Build.Text("Distance" + (i + 1), canvas.transform);
